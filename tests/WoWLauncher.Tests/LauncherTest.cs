@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -90,9 +91,21 @@ public abstract class LauncherTest : IDisposable
         return JsonSerializer.Serialize(new { launcher_version = version, files, hd_files = hdFiles });
     }
 
+    protected static string RssFeed(int count, string description)
+    {
+        return "<rss version=\"2.0\"><channel>" + string.Concat(Enumerable.Range(1, count).Select(i =>
+            $"<item><title>News {i}</title><description>{description}</description><pubDate>Tue, 08 Dec 2026 10:00:00 GMT</pubDate></item>")) + "</channel></rss>";
+    }
+
+    /// <summary>
+    /// Starts the app as the WinUI host does and waits for the page's appearing work, which ends
+    /// with the news.
+    /// </summary>
     protected static Page StartPage()
     {
-        return Host.Start();
+        Page page = Host.Start();
+        Assert.True(SpinWait.SpinUntil(() => page.FindByName<CollectionView>("NewsList").ItemsSource != null, 10000));
+        return page;
     }
 
     protected static Button FindButton(Page page, string name)

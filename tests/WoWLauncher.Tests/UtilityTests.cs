@@ -56,4 +56,33 @@ public class UtilityTests : LauncherTest
 
         Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", await FileUtility.ComputeFileHash(ClientPath("abc.txt")));
     }
+
+    [Fact]
+    public async Task NewManifestVersionComparesWithManifestOnDisk()
+    {
+        Assert.False(await FileUtility.NewManifestVersion("{ not a manifest"));
+        Assert.True(await FileUtility.NewManifestVersion(ManifestJson("1.0.0", [])));
+
+        File.WriteAllText(ClientPath("manifest.json"), ManifestJson("1.0.0", []));
+
+        Assert.True(await FileUtility.NewManifestVersion(ManifestJson("1.1.0", [])));
+        Assert.False(await FileUtility.NewManifestVersion(ManifestJson("1.0.0", [])));
+    }
+
+    [Fact]
+    public async Task FetchNewsAsyncReadsRssAndAtom()
+    {
+        Served["/feed.xml"] = RssFeed(6, "&lt;b&gt;Big&lt;/b&gt; &amp;amp; " + new string('x', 300));
+        Served["/atom.xml"] = "<feed xmlns=\"http://www.w3.org/2005/Atom\"><entry><title>Atom news</title><link href=\"http://news/1\" /></entry></feed>";
+
+        List<NewsItem> rss = await RssUtility.FetchNewsAsync(ServerUrl + "feed.xml");
+        NewsItem atom = Assert.Single(await RssUtility.FetchNewsAsync(ServerUrl + "atom.xml"));
+        NewsItem unreachable = Assert.Single(await RssUtility.FetchNewsAsync(ServerUrl + "missing.xml"));
+
+        Assert.Equal(5, rss.Count);
+        Assert.Equal("Big & " + new string('x', 191) + "...", rss[0].Description);
+        Assert.Equal(new DateTime(2026, 12, 8, 10, 0, 0, DateTimeKind.Utc), rss[0].PublishDate.ToUniversalTime());
+        Assert.Equal(("Atom news", "http://news/1"), (atom.Title, atom.Link));
+        Assert.Equal("Unable to load news", unreachable.Title);
+    }
 }
