@@ -5,8 +5,7 @@ using System.Text.Json.Nodes;
 namespace WoWLauncher;
 
 /// <summary>
-/// Reads settings.json beside the program on every access, so a file written while the launcher
-/// runs is seen at once. A missing file or key gives the default.
+/// settings.json is read on every access; a missing file or key gives the default.
 /// </summary>
 public static class AppSettings
 {

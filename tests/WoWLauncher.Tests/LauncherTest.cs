@@ -19,14 +19,17 @@ using Xunit;
 namespace WoWLauncher.Tests;
 
 /// <summary>
-/// Each test starts from an empty client folder, with a loopback server that answers only the
-/// paths in Served and a settings.json that points the launcher at it.
+/// Each test starts from an empty client folder and a settings.json that points the launcher at
+/// a loopback server answering only the paths in Served.
 /// </summary>
 public abstract class LauncherTest : IDisposable
 {
     protected readonly Dictionary<string, string> Served = new Dictionary<string, string>();
     protected readonly List<string> Requests = new List<string>();
     protected readonly string ServerUrl;
+    protected Page Page = null!;
+    protected Button LaunchButton = null!;
+    protected Button RepairButton = null!;
     private readonly HttpListener server = new HttpListener();
 
     protected LauncherTest()
@@ -81,9 +84,8 @@ public abstract class LauncherTest : IDisposable
     /// </summary>
     protected object ServedFile(string path)
     {
-        string content = "content of " + path;
-        Served["/" + path] = content;
-        return new { path, url = ServerUrl + path, sha256 = Convert.ToHexStringLower(SHA256.HashData(Encoding.UTF8.GetBytes(content))) };
+        Served["/" + path] = "content of " + path;
+        return new { path, url = ServerUrl + path, sha256 = Convert.ToHexStringLower(SHA256.HashData(Encoding.UTF8.GetBytes(Served["/" + path]))) };
     }
 
     protected static string ManifestJson(string version, object[] files, object[]? hdFiles = null)
@@ -101,16 +103,23 @@ public abstract class LauncherTest : IDisposable
     /// Starts the app as the WinUI host does and waits for the page's appearing work, which ends
     /// with the news.
     /// </summary>
-    protected static Page StartPage()
+    protected void StartPage()
     {
-        Page page = Host.Start();
-        Assert.True(SpinWait.SpinUntil(() => page.FindByName<CollectionView>("NewsList").ItemsSource != null, 10000));
-        return page;
+        Page = Host.Start();
+        LaunchButton = Page.FindByName<Button>("LaunchButton");
+        RepairButton = Page.FindByName<Button>("RepairButton");
+        Assert.True(SpinWait.SpinUntil(() => Page.FindByName<CollectionView>("NewsList").ItemsSource != null, 10000));
     }
 
-    protected static Button FindButton(Page page, string name)
+    protected static void Click(Button button, Func<bool> done)
     {
-        return page.FindByName<Button>(name);
+        button.SendClicked();
+        Assert.True(SpinWait.SpinUntil(done, 10000));
+    }
+
+    protected void Download()
+    {
+        Click(LaunchButton, () => LaunchButton.IsEnabled);
     }
 
     private async Task Serve()
@@ -118,10 +127,9 @@ public abstract class LauncherTest : IDisposable
         while (server.IsListening)
         {
             HttpListenerContext context = await server.GetContextAsync();
-            string path = context.Request.Url!.AbsolutePath;
-            Requests.Add(path);
+            Requests.Add(context.Request.Url!.AbsolutePath);
 
-            if (Served.TryGetValue(path, out string? content))
+            if (Served.TryGetValue(context.Request.Url.AbsolutePath, out string? content))
             {
                 await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(content));
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
-using Microsoft.Maui.Controls;
 using WoWLauncher.Models;
 using WoWLauncher.Utilities;
 using Xunit;
@@ -14,47 +13,19 @@ public class UtilityTests : LauncherTest
     [Fact]
     public async Task LoadExistingFileManifestSetsButtonsFromManifestOnDisk()
     {
-        Page page = StartPage();
+        StartPage();
         WriteSettings(true);
         File.WriteAllText(ClientPath("manifest.json"), ManifestJson("1.0.0", []));
 
         await FileUtility.LoadExistingFileManifest();
 
-        Assert.Equal("Play", FindButton(page, "LaunchButton").Text);
-        Assert.True(FindButton(page, "RepairButton").IsEnabled);
-        Assert.Equal("1.0.0", MainPage.FileManifest?.launcher_version);
+        Assert.Equal(("Play", true, "1.0.0"), (LaunchButton.Text, RepairButton.IsEnabled, MainPage.FileManifest?.launcher_version));
 
         File.WriteAllText(ClientPath("manifest.json"), "{ not a manifest");
 
         await FileUtility.LoadExistingFileManifest();
 
-        Assert.Equal("Download", FindButton(page, "LaunchButton").Text);
-        Assert.False(FindButton(page, "RepairButton").IsEnabled);
-        Assert.Null(MainPage.FileManifest);
-    }
-
-    [Fact]
-    public void IsVersionHigherComparesMajorMinorAndPatch()
-    {
-        FileManifest manifest = new FileManifest { launcher_version = "1.2.3", files = new List<ApplicationFile>() };
-        FileManifest shortVersion = new FileManifest { launcher_version = "1.2", files = new List<ApplicationFile>() };
-
-        Assert.True(manifest.IsVersionHigher("2.0.0"));
-        Assert.True(manifest.IsVersionHigher("1.3.0"));
-        Assert.True(manifest.IsVersionHigher("1.2.4"));
-        Assert.False(manifest.IsVersionHigher("1.2.3"));
-        Assert.False(manifest.IsVersionHigher("1.1.9"));
-        Assert.False(manifest.IsVersionHigher("9.9"));
-        Assert.True(shortVersion.IsVersionHigher("0.0.1"));
-        Assert.Throws<FormatException>(() => manifest.IsVersionHigher("1.x.0"));
-    }
-
-    [Fact]
-    public async Task ComputeFileHashGivesLowercaseSha256()
-    {
-        File.WriteAllText(ClientPath("abc.txt"), "abc");
-
-        Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", await FileUtility.ComputeFileHash(ClientPath("abc.txt")));
+        Assert.Equal(("Download", false, null), (LaunchButton.Text, RepairButton.IsEnabled, MainPage.FileManifest?.launcher_version));
     }
 
     [Fact]
@@ -67,6 +38,29 @@ public class UtilityTests : LauncherTest
 
         Assert.True(await FileUtility.NewManifestVersion(ManifestJson("1.1.0", [])));
         Assert.False(await FileUtility.NewManifestVersion(ManifestJson("1.0.0", [])));
+    }
+
+    [Fact]
+    public void IsVersionHigherComparesMajorMinorAndPatch()
+    {
+        FileManifest manifest = new FileManifest { launcher_version = "1.2.3", files = [] };
+
+        Assert.True(manifest.IsVersionHigher("2.0.0"));
+        Assert.True(manifest.IsVersionHigher("1.3.0"));
+        Assert.True(manifest.IsVersionHigher("1.2.4"));
+        Assert.False(manifest.IsVersionHigher("1.2.3"));
+        Assert.False(manifest.IsVersionHigher("1.1.9"));
+        Assert.False(manifest.IsVersionHigher("9.9"));
+        Assert.True(new FileManifest { launcher_version = "1.2", files = [] }.IsVersionHigher("0.0.1"));
+        Assert.Throws<FormatException>(() => manifest.IsVersionHigher("1.x.0"));
+    }
+
+    [Fact]
+    public async Task ComputeFileHashGivesLowercaseSha256()
+    {
+        File.WriteAllText(ClientPath("abc"), "abc");
+
+        Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", await FileUtility.ComputeFileHash(ClientPath("abc")));
     }
 
     [Fact]
