@@ -58,14 +58,14 @@ public class FileUtility
 
     public static async Task<bool> LoadExistingFileManifest()
     {
-        string filePath = DirectoryUtility.ZensaFenDDirectory() + $"\\manifest.json";
+        string filePath = DirectoryUtility.ZensaFenDDirectory() + "\\manifest.json";
 
         if (File.Exists(filePath))
         {
             try
             {
                 using FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                MainPage.FileManifest = await System.Text.Json.JsonSerializer.DeserializeAsync<FileManifest>(stream);
+                MainPage.FileManifest = await JsonSerializer.DeserializeAsync<FileManifest>(stream);
 
                 // When an update is pending and the client is downloaded, neither branch runs, so
                 // the button text is left as it was.
