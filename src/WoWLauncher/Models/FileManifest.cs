@@ -18,8 +18,7 @@ public class FileManifest
     /// </summary>
     public bool IsVersionHigher(string versionToCompare)
     {
-        string[] version = launcher_version.Split(".");
-        ManifestVersion applicationVersion = new ManifestVersion(version);
+        ManifestVersion applicationVersion = new ManifestVersion(launcher_version.Split("."));
         ManifestVersion compareVersion = new ManifestVersion(versionToCompare.Split("."));
 
         if (compareVersion.Major > applicationVersion.Major)
