@@ -6,13 +6,13 @@ public class ManifestVersion
     /// With fewer than three parts, every field stays 0. Parts beyond the third are ignored, and
     /// non-numeric parts throw FormatException.
     /// </summary>
-    public ManifestVersion(string[] versionString)
+    public ManifestVersion(string[] versionParts)
     {
-        if (versionString != null && versionString.Length >= 3)
+        if (versionParts != null && versionParts.Length >= 3)
         {
-            Major = int.Parse(versionString[0]);
-            Minor = int.Parse(versionString[1]);
-            Patch = int.Parse(versionString[2]);
+            Major = int.Parse(versionParts[0]);
+            Minor = int.Parse(versionParts[1]);
+            Patch = int.Parse(versionParts[2]);
         }
     }
 
